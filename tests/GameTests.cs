@@ -125,4 +125,37 @@ public class GameTests
         Assert.True(Player.canRun);
         Assert.True(At(Player).x < x - 0.3f);
     }
+
+    [Fact]
+    public void GoblinPatrolsSpotsChasesAndAttacks()
+    {
+        Run(130);
+        Assert.True(Goblin.faceRight);
+        Assert.Equal(6, At(Goblin).x);
+        Run(20);
+        Assert.False(Goblin.faceRight);
+        Assert.True(Goblin.ani.GetBool("Chase"));
+        Assert.True(At(Goblin).x < 6);
+        Run(150);
+        Assert.True(Goblin.ani.GetBool("Attack"));
+        Assert.False(Goblin.ani.GetBool("Chase"));
+        float x = At(Goblin).x;
+        Assert.InRange(x, 0.3f, 0.5f);
+        Run(10);
+        Assert.Equal(x, At(Goblin).x);
+    }
+
+    [Fact]
+    public void GoblinSeesOnlyAheadWithinAggroRange()
+    {
+        Player.transform.position = At(Goblin) + new Vector3(-0.4f, 0, 0);
+        Run(10);
+        Assert.False(Goblin.ani.GetBool("Attack"));
+        Player.transform.position = At(Goblin) + new Vector3(9, 0, 0);
+        Run(10);
+        Assert.False(Goblin.ani.GetBool("Chase"));
+        Player.transform.position = At(Goblin) + new Vector3(7, 0, 0);
+        Run(10);
+        Assert.True(Goblin.ani.GetBool("Chase"));
+    }
 }
