@@ -115,7 +115,7 @@ public class GameTests
     {
         Run(20, KeyCode.A);
         Run(1, KeyCode.W, KeyCode.A);
-        Run(30, KeyCode.A);
+        Run(45, KeyCode.A);
         float x = At(Player).x;
         Run(20, KeyCode.A);
         Assert.False(Player.canRun);
