@@ -6,7 +6,8 @@ public class Route : MonoBehaviour
     private Vector2 gizmosPosition; 
     void OnDrawGizmos(){
         // Editor-only preview of the same cubic Bezier the sword follows, drawn as 21 spheres.
-        for(float t=0; t<=1; t+=0.05f){
+        for(int i=0; i<=20; i++){
+            float t = i * 0.05f;
             gizmosPosition = (Mathf.Pow(1-t, 3) *  controlPoints[0].position + 
                          3 * Mathf.Pow(1-t, 2) * t * controlPoints[1].position +
                          3 * (1-t) * Mathf.Pow(t, 2) * controlPoints[2].position +
