@@ -158,4 +158,104 @@ public class GameTests
         Run(10);
         Assert.True(Goblin.ani.GetBool("Chase"));
     }
+
+    static int FramesUntil(System.Func<bool> done)
+    {
+        int frames = 0;
+        for (; !done() && frames < 200; frames++)
+        {
+            Run(1);
+        }
+        return frames;
+    }
+
+    static void AssertFiresAtTheGoblin(FlyingSword sword)
+    {
+        Vector3 toGoblin = At(Goblin) - At(sword);
+        Assert.Equal(toGoblin.x / toGoblin.magnitude * sword.swordSpeed, sword.rb.velocity.x, 2);
+        Assert.Equal(toGoblin.y / toGoblin.magnitude * sword.swordSpeed, sword.rb.velocity.y, 2);
+    }
+
+    [Fact]
+    public void XSummonsASwordThatHuntsOnItsOwn()
+    {
+        Run(1, KeyCode.X);
+        FlyingSword copy = Object.FindObjectsOfType<FlyingSword>().Single(s => s != Sword);
+        Vector3 offset = At(copy) - At(Player);
+        Assert.InRange(offset.x, -8, 7);
+        Assert.Equal(System.MathF.Round(offset.y), offset.y, 4);
+        Assert.Same(copy.transform, copy.route.parent);
+        Run(1);
+        Assert.True(copy.burstPS.isPlaying);
+        AssertFiresAtTheGoblin(copy);
+    }
+
+    [Fact]
+    public void SwordFiresFliesPastCurvesBackAndFiresAgain()
+    {
+        Program.Build();
+        Vector3 start = At(Sword), goblin = At(Goblin);
+        Run(1);
+        Assert.True(Sword.burstPS.isPlaying);
+        AssertFiresAtTheGoblin(Sword);
+        FramesUntil(() => Sword.rb.velocity.magnitude == 0);
+        Assert.True((At(Sword) - start).magnitude > (goblin - start).magnitude);
+        // Stopped a little over turnDist (5 or 6) past the goblin; the curve's first step has begun.
+        Assert.InRange((At(Sword) - goblin).magnitude, 4.5f, 7);
+        Vector3 stop = At(Sword);
+        Assert.InRange(FramesUntil(() => Sword.rb.velocity.magnitude > 0), 33, 36);
+        Assert.True((At(Sword) - stop).magnitude > 1);
+        AssertFiresAtTheGoblin(Sword);
+    }
+
+    [Fact]
+    public void SwordFloatsAndBobsWithNoEnemyWithin20Units()
+    {
+        Program.Build();
+        Goblin.transform.position = new Vector3(30, 0, 0);
+        Run(50);
+        Assert.True(At(Sword).y > 3.1f);
+        Run(55);
+        Assert.Equal(3, At(Sword).y, 1);
+        Assert.Equal(-2, At(Sword).x);
+        Assert.Equal(0, Sword.transform.eulerAngles.z);
+    }
+
+    [Fact]
+    public void CGathersTheSwordsInFrontOfThePlayerEvenMidCurve()
+    {
+        FramesUntil(() => Sword.rb.velocity.magnitude == 0);
+        Run(5);
+        Run(1, KeyCode.C);
+        Vector3 held = At(Sword);
+        Run(15);
+        Assert.Equal(held, At(Sword));
+        Run(35);
+        Assert.True((At(Player) + new Vector3(4, 0, 0) - At(Sword)).magnitude < 0.001f);
+        Assert.True(Sword.spinPS.isPlaying);
+        Assert.InRange(FramesUntil(() => Sword.rb.velocity.magnitude > 0), 40, 80);
+        AssertFiresAtTheGoblin(Sword);
+    }
+
+    [Fact]
+    public void SwordsFadeWhileThePlayerCrouches()
+    {
+        Run(1, KeyCode.X);
+        Run(2, KeyCode.LeftControl);
+        Assert.All(Object.FindObjectsOfType<FlyingSword>(), s => Assert.Equal(0.4f, s.GetComponent<SpriteRenderer>().color.a));
+        Run(1);
+        Assert.All(Object.FindObjectsOfType<FlyingSword>(), s => Assert.Equal(1, s.GetComponent<SpriteRenderer>().color.a));
+    }
+
+    [Fact]
+    public void RoutePreviewDrawsTwentyOneSpheresAlongTheCurveAndTwoHandles()
+    {
+        Transform[] points = Sword.route.GetComponent<Route>().controlPoints;
+        Engine.DrawGizmos();
+        Assert.Equal(21, Gizmos.drawn.Count(shape => shape.StartsWith("sphere")));
+        Assert.Equal($"sphere {points[0].position} radius 0.25", Gizmos.drawn[0]);
+        Assert.Equal($"sphere {points[3].position} radius 0.25", Gizmos.drawn[20]);
+        Assert.Equal($"line {points[0].position} {points[1].position}", Gizmos.drawn[21]);
+        Assert.Equal($"line {points[2].position} {points[3].position}", Gizmos.drawn[22]);
+    }
 }
