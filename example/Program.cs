@@ -45,7 +45,7 @@ public static class Program
         return names.All(name => System.Enum.IsDefined(typeof(KeyCode), name)) ? names.Select(System.Enum.Parse<KeyCode>).ToArray() : null;
     }
 
-    public static string Status()
+    static string Status()
     {
         Animator ani = player.ani;
         string swords = string.Join(" ", Object.FindObjectsOfType<FlyingSword>().Select(s =>
