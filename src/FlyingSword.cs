@@ -290,7 +290,9 @@ public class FlyingSword : MonoBehaviour
         float distance = Mathf.Infinity;
         GameObject closestEnemy = null;
         for(int i=0; i<enemies.Length; i++){
-            // A destroyed enemy left in the array will throw here.
+            // A destroyed enemy stays in the array as null and is skipped.
+            if (enemies[i] == null)
+                continue;
             Vector3 diff = (enemies[i].transform.position - transform.position);
             if (diff.magnitude < distance)
             {

@@ -209,6 +209,17 @@ public class GameTests
     }
 
     [Fact]
+    public void SwordTurnsToTheNextEnemyWhenItsTargetIsDestroyed()
+    {
+        Program.Build();
+        GoblinAction nearer = Object.Instantiate(Goblin, new Vector3(2, 0.15f, 0), Quaternion.identity);
+        Run(1);
+        Object.Destroy(nearer.gameObject);
+        Run(2);
+        AssertFiresAtTheGoblin(Sword);
+    }
+
+    [Fact]
     public void SwordFloatsAndBobsWithNoEnemyWithin20Units()
     {
         Program.Build();

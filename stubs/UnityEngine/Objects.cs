@@ -10,6 +10,19 @@ namespace UnityEngine
     public class Object
     {
         public string name { get; set; }
+        bool destroyed;
+
+        /// <summary>Takes a GameObject out of the scene; from then on it equals null, as in the engine.</summary>
+        public static void Destroy(Object obj)
+        {
+            obj.destroyed = true;
+            Engine.objects.Remove(obj as GameObject);
+        }
+
+        public static bool operator ==(Object a, Object b) => a is null || a.destroyed ? b is null || b.destroyed : ReferenceEquals(a, b);
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public override bool Equals(object other) => base.Equals(other);
+        public override int GetHashCode() => base.GetHashCode();
 
         public static T[] FindObjectsOfType<T>() => Engine.objects.SelectMany(o => o.components).OfType<T>().ToArray();
 
