@@ -161,7 +161,7 @@ public class PlayerAction : MonoBehaviour
         }
 
 
-        if(Input.GetKeyDown(KeyCode.W) && !jump && canJump){
+        if(Input.GetKeyDown(KeyCode.W) && !jump && canJump && (rb.velocity.y == 0 || isGrounded)){
             jump = true;
         }
 

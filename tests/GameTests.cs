@@ -66,6 +66,12 @@ public class GameTests
         Run(80);
         Assert.True(Player.isGrounded);
         Assert.False(Player.ani.GetBool("Jump") || Player.ani.GetBool("Sword Jump"));
+        // Off a ledge without jumping, W does nothing until the player lands.
+        Player.transform.position += new Vector3(0, 1, 0);
+        Run(5);
+        Run(1, KeyCode.W);
+        Assert.False(Player.ani.GetBool("Jump"));
+        Run(80);
         Run(1, KeyCode.W);
         Assert.True(Player.ani.GetBool("Jump"));
     }
