@@ -7,6 +7,7 @@ using UnityEngine;
 public class Grounded : MonoBehaviour
 {
     private GameObject Player;
+    private int groundContacts;
     // Start is called before the first frame update
     void Start()
     {
@@ -23,14 +24,15 @@ public class Grounded : MonoBehaviour
     private void OnCollisionEnter2D(Collision2D collision)
     {   
         if(collision.collider.tag == "Ground"){
+            groundContacts++;
             this.Player.GetComponent<PlayerAction>().isGrounded = true;
         }
     }
     private void OnCollisionExit2D(Collision2D collision)
     {
-        // Leaving any one Ground collider clears the flag even if another is still touched.
+        // The flag clears only when the last Ground collider touched is left.
         if(collision.collider.tag == "Ground"){
-            this.Player.GetComponent<PlayerAction>().isGrounded = false;
+            this.Player.GetComponent<PlayerAction>().isGrounded = --groundContacts > 0;
         }
     }
 }
