@@ -120,7 +120,7 @@ public static class Program
         sword.route = route.transform;
         sword.swordSpeed = 20;
         sword.floatSpeed = 3;
-        sword.amplitude = 0.01f;
+        sword.amplitude = 0.2f;
         sword.turnSpeed = 1.5f;
         sword.spinTime = 0.5f;
         player.sword = blade.transform;

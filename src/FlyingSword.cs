@@ -59,9 +59,9 @@ public class FlyingSword : MonoBehaviour
             if (enemy == null)
             {
                 transform.rotation = Quaternion.Euler(0f, 0f, 0f);
-                // Adds a sine term to the current y each frame, so the offset accumulates into a
-                // bob whose height depends on frame rate.
-                transform.position = new Vector2(transform.position.x, transform.position.y + amplitude * Mathf.Sin(floatSpeed * Time.time));
+                // Adds this frame's share of a sine bob of height amplitude, so the bob does not
+                // depend on frame rate.
+                transform.position = new Vector2(transform.position.x, transform.position.y + amplitude * floatSpeed * Mathf.Cos(floatSpeed * Time.time) * Time.deltaTime);
                 isShot = false;
                 isTurn = false;
                 enemy = findClosestEnemy();

@@ -230,9 +230,9 @@ public class GameTests
     {
         Program.Build();
         Goblin.transform.position = new Vector3(30, 0, 0);
-        Run(50);
-        Assert.True(At(Sword).y > 3.1f);
-        Run(55);
+        Run(26);
+        Assert.Equal(3 + Sword.amplitude, At(Sword).y, 1);
+        Run(79);
         Assert.Equal(3, At(Sword).y, 1);
         Assert.Equal(-2, At(Sword).x);
         Assert.Equal(0, Sword.transform.eulerAngles.z);
