@@ -112,8 +112,6 @@ public class FlyingSword : MonoBehaviour
             targetPos = player.transform.position + new Vector3(-4f, 0f, 0f);
         }
         Vector3 difference = targetPos - transform.position;
-        Vector3 direction = difference / difference.magnitude;
-        direction.Normalize();
         float rotationZ = Mathf.Atan2(difference.y, difference.x) * Mathf.Rad2Deg;
         // The minus 90 turns the sprite, which points along its local up axis, to face along the
         // atan2 angle.
@@ -194,9 +192,8 @@ public class FlyingSword : MonoBehaviour
     {
         if (isShot)
         {
-            Vector3 tempEnemyPos = enemy.transform.position;
             float distCur = (startPos - transform.position).magnitude;
-            float distEnemy = (transform.position - tempEnemyPos).magnitude;
+            float distEnemy = (transform.position - enemy.transform.position).magnitude;
             // Stops once the sword has flown past the original target distance and is more than
             // turnDist from the enemy.
             if (distCur > startDistToTarg && distEnemy > turnDist)
@@ -214,7 +211,6 @@ public class FlyingSword : MonoBehaviour
         // This reads the quaternion's z component, not an angle in degrees, so it lies between -1
         // and 1.
         float curAngle = transform.rotation.z;
-        Vector3 curPos = transform.position;
         // The route's children are used as Bezier control points; children 2 and 3 get fixed local
         // offsets that mirror the curve for each spin direction.
         route.position = transform.position;
@@ -249,7 +245,6 @@ public class FlyingSword : MonoBehaviour
         Vector2 p1 = route.GetChild(1).position;
         Vector2 p2 = route.GetChild(2).position;
         Vector2 p3 = route.GetChild(3).position;
-        Vector3 targetPos = enemy.transform.position;
         t = 0.0f;
         while (t < 1)
         {
