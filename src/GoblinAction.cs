@@ -70,8 +70,8 @@ public class GoblinAction : MonoBehaviour
         {
             if (faceRight)
             {
-                // Moves along local x; after Flip negates scale.x, a positive offset points the
-                // other way on screen.
+                // Moves along local x; Translate ignores the scale that Flip negates, so a
+                // positive offset moves right on screen.
                 Vector3 temp = new Vector3(speed * Time.deltaTime, 0, 0);
                 transform.Translate(temp);
             }
